@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class EditorOnly : MonoBehaviour
+{
+	private void Start()
+	{
+		DestroyImmediate(this.gameObject);
+	}
+}

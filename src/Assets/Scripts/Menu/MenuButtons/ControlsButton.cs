@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ControlsButton : MonoBehaviour
+{
+	void OnPress(bool state)
+	{
+	}
+}

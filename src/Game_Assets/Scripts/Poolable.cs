@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Poolable : MonoBehaviour
+{
+    
+    public virtual void resetPoolable(){
+
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CNetworkCoin : CObject {
+    public int networkID;
+    public int networkValue = 1;
+}
