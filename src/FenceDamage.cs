@@ -202,7 +202,7 @@ public class FenceDamage : MonoBehaviour {
 		}
 	}
 	
-	void OnCollisionEnter (Collision collision){
+	protected void OnCollisionEnter (Collision collision){
 		
 		float magnitude = collision.relativeVelocity.magnitude;
 		if (magnitude >= minForce) {

@@ -273,6 +273,7 @@ public class Motorcycle_Controller : MonoBehaviour
 
 			pitchVal = pitchMultiplier;
 			rollVal = rollMultiplier;
+			setSuspensions(pitchMultiplier, rollMultiplier);
 		}
 	}
 	

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Billboarder : MonoBehaviour {
+
+	public static Camera currentCamera;
+}
