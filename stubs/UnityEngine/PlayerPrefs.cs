@@ -11,7 +11,6 @@ namespace UnityEngine
 	// backslash, tab, CR and LF in keys and values are written as \\, \t, \r, \n.
 	public static class PlayerPrefs
 	{
-		static readonly object gate = new object();
 		static Dictionary<string, object> values;
 
 		static string FilePath
@@ -21,11 +20,6 @@ namespace UnityEngine
 				string p = Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS");
 				return string.IsNullOrEmpty(p) ? "PlayerPrefs.txt" : p;
 			}
-		}
-
-		internal static void Reload()
-		{
-			lock (gate) values = null;
 		}
 
 		static Dictionary<string, object> Values
@@ -103,18 +97,14 @@ namespace UnityEngine
 
 		static T Get<T>(string key, T defaultValue)
 		{
-			lock (gate)
-			{
-				object v;
-				if (key != null && Values.TryGetValue(key, out v) && v is T) return (T)v;
-				return defaultValue;
-			}
+			object v;
+			if (Values.TryGetValue(key, out v) && v is T) return (T)v;
+			return defaultValue;
 		}
 
 		static void Set(string key, object value)
 		{
-			if (key == null) throw new ArgumentNullException("key");
-			lock (gate) Values[key] = value;
+			Values[key] = value;
 		}
 
 		public static int GetInt(string key) { return Get(key, 0); }
@@ -129,43 +119,21 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
-		public static bool HasKey(string key)
-		{
-			if (key == null) return false;
-			lock (gate) return Values.ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			if (key == null) return;
-			lock (gate) Values.Remove(key);
-		}
-
-		public static void DeleteAll()
-		{
-			lock (gate) Values.Clear();
-		}
+		public static bool HasKey(string key) { return Values.ContainsKey(key); }
+		public static void DeleteAll() { Values.Clear(); }
 
 		public static void Save()
 		{
-			lock (gate)
+			StringBuilder b = new StringBuilder();
+			foreach (KeyValuePair<string, object> e in Values)
 			{
-				StringBuilder b = new StringBuilder();
-				foreach (KeyValuePair<string, object> e in Values)
-				{
-					string type, text;
-					if (e.Value is int) { type = "I"; text = ((int)e.Value).ToString(CultureInfo.InvariantCulture); }
-					else if (e.Value is float) { type = "F"; text = ((float)e.Value).ToString("R", CultureInfo.InvariantCulture); }
-					else { type = "S"; text = (string)e.Value; }
-					b.Append(type).Append('\t').Append(Escape(e.Key)).Append('\t').Append(Escape(text)).Append('\n');
-				}
-				string path = FilePath;
-				string dir = Path.GetDirectoryName(Path.GetFullPath(path));
-				if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
-				string tmp = path + ".tmp";
-				File.WriteAllText(tmp, b.ToString(), new UTF8Encoding(false));
-				File.Move(tmp, path, true);
+				string type, text;
+				if (e.Value is int) { type = "I"; text = ((int)e.Value).ToString(CultureInfo.InvariantCulture); }
+				else if (e.Value is float) { type = "F"; text = ((float)e.Value).ToString("R", CultureInfo.InvariantCulture); }
+				else { type = "S"; text = (string)e.Value; }
+				b.Append(type).Append('\t').Append(Escape(e.Key)).Append('\t').Append(Escape(text)).Append('\n');
 			}
+			File.WriteAllText(FilePath, b.ToString(), new UTF8Encoding(false));
 		}
 	}
 }
