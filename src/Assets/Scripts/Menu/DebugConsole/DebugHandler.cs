@@ -11,6 +11,7 @@ public class DebugHandler : MonoBehaviour
 		if(inString == "unlock_all") //sendMessage is case sensative
 		{
 			CollectyCoin.setHighestNosCache(0, 150);
+			CollectyCoin.cacheDirty = true;
 			DebugLogger.forceOpen();
 			Debug.Log("Got 150 NOS");
 		}
