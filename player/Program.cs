@@ -168,7 +168,6 @@ public static class Player
 		debug.AddComponent<DebugHandler>();
 		foreach (string command in new[] { "clear_settings", "unlock_all", "add_distance", "sub_distance" })
 			Button(debug, command, debug, command);
-		Child(debug, "clear_all_and_quit").AddComponent<DebugClear>();
 	}
 
 	static void BuildResources()
@@ -215,6 +214,8 @@ public static class Player
 		core.AddComponent<Screen_Manager>();
 		core.AddComponent<IAB_Manager>();
 		core.AddComponent<DebugLogger>();
+		// on the core object, as its countdown to quitting must outlive the debug screen that removeAllPrefabs takes away
+		core.AddComponent<DebugClear>();
 		GameObject camera = new GameObject("Main Camera");
 		camera.AddComponent<Camera>();
 		camera.AddComponent<GarageCamera>();

@@ -52,6 +52,7 @@ public class PoolManager : MonoBehaviour
                 poolHolder.name = "OUTILS_1POOL_HOLDER";
 
                 makePools();
+                didInit = true;
             }
         }
         else
