@@ -22,9 +22,8 @@ namespace UnityEngine
 
 		public GUIStyle GetStyle(string styleName)
 		{
-			string key = styleName ?? "";
 			GUIStyle s;
-			if (!styles.TryGetValue(key, out s)) styles[key] = s = new GUIStyle(key);
+			if (!styles.TryGetValue(styleName, out s)) styles[styleName] = s = new GUIStyle(styleName);
 			return s;
 		}
 	}
@@ -36,12 +35,11 @@ namespace UnityEngine
 
 	public class GUIStyle
 	{
-		readonly string styleName = "";
 		public int fontSize;
 		public GUIStyleState normal = new GUIStyleState();
 
 		public GUIStyle() { }
-		public GUIStyle(string name) { styleName = name ?? ""; }
+		public GUIStyle(string name) { }
 
 		// Rough measure from the text: the longest line's length and the number of lines.
 		public Vector2 CalcSize(GUIContent content)

@@ -112,7 +112,6 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		static readonly object gate = new object();
 		static Dictionary<string, int> layers;
 
 		static Dictionary<string, int> Layers
@@ -135,22 +134,18 @@ namespace UnityEngine
 		// Built-in layers keep Unity's numbers; any other name gets the next free user layer (8..31), -1 once they run out.
 		public static int NameToLayer(string layerName)
 		{
-			if (string.IsNullOrEmpty(layerName)) return -1;
-			lock (gate)
-			{
-				int layer;
-				if (Layers.TryGetValue(layerName, out layer)) return layer;
-				int next = 8;
-				foreach (int used in Layers.Values) if (used >= next) next = used + 1;
-				if (next > 31) return -1;
-				Layers[layerName] = next;
-				return next;
-			}
+			int layer;
+			if (Layers.TryGetValue(layerName, out layer)) return layer;
+			int next = 8;
+			foreach (int used in Layers.Values) if (used >= next) next = used + 1;
+			if (next > 31) return -1;
+			Layers[layerName] = next;
+			return next;
 		}
 
 		internal static void Reset()
 		{
-			lock (gate) layers = null;
+			layers = null;
 		}
 	}
 }
