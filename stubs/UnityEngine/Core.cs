@@ -36,12 +36,6 @@ namespace UnityEngine
 		public static Object Instantiate(Object original)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			if (original is Component)
-			{
-				Component c = (Component)original;
-				GameObject copy = Host.Clone(c.gameObject);
-				return copy.components[c.gameObject.components.IndexOf(c)];
-			}
 			return Host.Clone((GameObject)original);
 		}
 		public static Object[] FindObjectsOfType(Type type) { return (Object[])Host.FindAll(type); }
@@ -220,7 +214,6 @@ namespace UnityEngine
 				Host.ActiveChanged(go, was);
 			}
 		}
-		public Transform root { get { return (object)_parent == null ? this : _parent.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }

@@ -472,7 +472,6 @@ namespace UnityEngine
 				else if (endOfFrame || r.frame >= frameCount) ready = false;
 				else if (r.wait is WaitForSeconds) ready = Time.time >= r.wakeTime;
 				else if (r.wait is AsyncOperation) ready = ((AsyncOperation)r.wait).isDone;
-				else if (r.wait is Coroutine) ready = ((Coroutine)r.wait).done;
 				else ready = true;
 				if (ready) Step(r);
 			}
