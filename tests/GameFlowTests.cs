@@ -59,6 +59,11 @@ public class GameFlowTests
 		Assert.Equal("scene_TheCity", Host.loadedLevelName);
 		Assert.Equal(GameObject.Find("start_drift").transform.position, GameManager.lastCar.transform.position);
 		Assert.Contains("Screen: Drift Game", Hits);
+		// no CObject in this level: the car crossing cells, then the other level, logs no error
+		for (int x = 0; x < 500; x += 50) { GameManager.lastCar.transform.position = new Vector3(x, 1, x); Host.Frame(); }
+		S.Screen_MainGame(true);
+		Host.Run(0.5f);
+		Assert.Equal("scene_TheCrazy", Host.loadedLevelName);
 		Assert.Empty(Host.Errors);
 	}
 

@@ -60,10 +60,13 @@ public class PartsTests
 		flipper.forcedExitSpeed = 30; Host.Frame();
 		flipper.SendMessage("OnTriggerEnter", hit);
 		Near(V(0, 0, 30), car.body.velocity);
-		for (int i = 0; i < 10; i++) { Host.Frame(); flipper.Tick(); }
+		Host.Run(0.2f);
 		Assert.InRange(flipper.transform.position.z, 21.5f, 22f);
-		Host.Run(1); flipper.Tick();
+		Host.Run(1);
 		Assert.Equal(20f, flipper.transform.position.z, 4);
+		car.body.velocity = Vector3.zero;
+		flipper.SendMessage("OnTriggerEnter", hit);
+		Near(V(0, 0, 30), car.body.velocity);
 
 		var portal = Portal(out var exit);
 		car.body.velocity = V(0, 0, 20);
@@ -72,10 +75,13 @@ public class PartsTests
 		Near(V(20, 0, 0), car.body.velocity);
 		Assert.Equal(90f, car.transform.eulerAngles.y, 2);
 		Assert.Equal(1f, car.boostTime);
-		for (int i = 0; i < 5; i++) exit.Tick();
+		Host.Run(0.1f);
 		Assert.InRange(exit.transform.localScale.x, 0.5f, 1.5f);
-		for (int i = 0; i < 50; i++) exit.Tick();
+		Host.Run(1);
 		Near(Vector3.zero, exit.transform.localScale);
+		car.transform.position = Vector3.zero;
+		portal.SendMessage("OnTriggerEnter", hit);
+		Near(exit.transform.position, car.transform.position);
 
 		var side = Add<SidePortal>(V(10, 0, 100));
 		side.matchX = true;
@@ -345,7 +351,7 @@ public class PartsTests
 		var portal = Portal(out var exit);
 		Func<float, float> through = speed =>
 		{
-			Host.Run(1.1f); portal.Tick();
+			Host.Run(1.1f);
 			car.body.velocity = V(0, 0, speed);
 			portal.SendMessage("OnTriggerEnter", Hit(car));
 			return car.body.velocity.x;
@@ -361,7 +367,7 @@ public class PartsTests
 		for (int i = 0; i < 12; i++)
 		{
 			car.transform.eulerAngles = car.body.velocity = Vector3.zero;
-			exit.Tick();
+			Host.Frame(0.02f);
 			if (i < 10) Assert.Equal(90f, car.transform.eulerAngles.y, 2);
 		}
 		Near(Vector3.zero, car.body.velocity);

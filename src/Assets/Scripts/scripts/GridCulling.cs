@@ -24,8 +24,9 @@ public static class GridCulling {
 		initialised = true;
 	}
 
-	// a position past the edge takes the edge cell
+	// a position past the edge takes the edge cell; no cell (-1) before initialise
 	public static int getGridForPosition(float x, float z) {
+		if (!initialised) return -1;
 		int column = cellFor(x);
 		int row = cellFor(z);
 		lowBoundX = minExtent + column * cellSize;

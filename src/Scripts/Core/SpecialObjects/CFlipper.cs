@@ -22,6 +22,10 @@ public class CFlipper : CObject {
         base.Start();
     }
 
+    void FixedUpdate() {
+        Tick();
+    }
+
     void OnTriggerEnter(Collider obj) {
         if (state == CollectableState.state_ready && obj.name.IndexOf("wheel") == -1) {
 			state = CollectableState.state_regenerating;

@@ -31,6 +31,10 @@ public class CPortal : CObject {
         }
     }
 
+    void FixedUpdate() {
+        Tick();
+    }
+
     void OnTriggerEnter(Collider obj) {
         if (isStart) {
             if (state == CollectableState.state_ready) {
