@@ -144,6 +144,9 @@ public static class Player
 			drag.useString = false;
 			drag.myInt = i;
 			display.dragButtons.Add(drag.gameObject);
+			ClickyUnlocky unlocky = drag.gameObject.AddComponent<ClickyUnlocky>();
+			unlocky.myCarID = i;
+			unlocky.subObject = Child(drag.gameObject, "lock");
 		}
 		display.btn_play = Button(purchase.sub_cars, "btn_play", select, "playCar").gameObject;
 		display.buyButtonString = Button(purchase.sub_cars, "btn_buy", select, "bought_car_1");
@@ -214,8 +217,9 @@ public static class Player
 		core.AddComponent<Screen_Manager>();
 		core.AddComponent<IAB_Manager>();
 		core.AddComponent<DebugLogger>();
-		// on the core object, as its countdown to quitting must outlive the debug screen that removeAllPrefabs takes away
+		// on the core object, as both must outlive the debug screen that removeAllPrefabs takes away
 		core.AddComponent<DebugClear>();
+		core.AddComponent<ClearSettings>();
 		GameObject camera = new GameObject("Main Camera");
 		camera.AddComponent<Camera>();
 		camera.AddComponent<GarageCamera>();

@@ -157,31 +157,28 @@ public class GarageTests
 		foreach (Action[] way in ways)
 		{
 			Start.Game();
-			GameObject sign = new GameObject("lock");
-			sign.SetActive(false);
-			ClickyUnlocky unlocky = sign.AddComponent<ClickyUnlocky>();
-			unlocky.myCarID = 1;
-			unlocky.subObject = new GameObject("sign");
-			unlocky.subObject.transform.parent = sign.transform;
-			sign.SetActive(true);
+			OpenGarage();
+			GameObject sign = Find(Get("car_1").transform, "lock").gameObject;
 			Assert.True(Instructor.carUnlocked(0));
+			Assert.False(Find(Get("car_0").transform, "lock").gameObject.activeSelf);
 			way[0]();
 			Host.Run(1.1f);
 			Assert.False(Instructor.carUnlocked(1));
 			Assert.NotEmpty(Instructor.getErrorForCar(1));
-			Assert.True(unlocky.subObject.activeSelf);
+			Assert.True(sign.activeSelf);
 			way[1]();
 			Assert.True(Instructor.carUnlocked(1));
 			Assert.Empty(Instructor.getErrorForCar(1));
 			Host.Run(1.1f);
-			Assert.False(unlocky.subObject.activeSelf);
+			Assert.False(sign.activeSelf);
 		}
 		Instructor.tryCar(2, false);
 		Host.Run(1f);
 		Assert.Equal("scene_Main", Host.loadedLevelName);
 		Assert.Equal(0, GameManager.cachedVehicleID);
 		Screen_Manager.currentlyStunt = false;
-		Instructor.tryCar(1, false);
+		Press("next");
+		Press("btn_play");
 		AssertLevelWith(1, "scene_TheCity");
 		Assert.Empty(Host.Errors);
 	}

@@ -275,7 +275,6 @@ public class PartsTests
 		click("unlock_all");
 		Assert.Equal(150, CollectyCoin.getNumCollectedCoins(0));
 		Assert.Equal("Got 150 NOS", Last(logs));
-		click("clear_settings"); Assert.True(ClearSettings.forceClear);
 
 		GoogleIAB.Instance().SetOwned("bought_car_1");
 		GameManager.Instance.GetComponent<DebugClear>().OnClick();
@@ -284,9 +283,16 @@ public class PartsTests
 		Assert.Equal(0, GameManager.Instance.UIContain.transform.childCount);
 		Host.Run(4.9f); Assert.False(Host.quitRequested);
 		Host.Run(0.2f); Assert.True(Host.quitRequested);
-		PlayerPrefs.SetInt("totalplays", 1);
-		Add<ClearSettings>(); Host.Frame();
+
+		Start.Game();
+		Screen_Manager.Instance.openDebug(); Host.Run(1);
+		Assert.True(PlayerPrefs.HasKey("totalplays"));
+		panel = GameManager.Instance.UIContain.transform.GetChild(0).gameObject;
+		click("clear_settings");
+		Host.Frame();
 		Assert.False(PlayerPrefs.HasKey("totalplays"));
+		Assert.Equal("Settings cleared...", Last((IList)F(DebugLogger.Instance, "LogData")));
+		Assert.True(Host.quitRequested);
 	}
 
 	[Fact]
