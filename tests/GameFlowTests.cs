@@ -120,6 +120,7 @@ public class GameFlowTests
 		Assert.Equal(2, PlayerPrefs.GetInt("tutorial"));
 		Assert.Equal("MobileHUD_Prefab,BonusText_Prefab,ComboText_Prefab", Names());
 		Host.Frame();
+		S.Element_ConfirmEndLevel();
 		S.Screen_LevelEnd();
 		Host.Run(1f);
 		Assert.Equal("scene_LevelEnd", Host.loadedLevelName);
@@ -136,6 +137,9 @@ public class GameFlowTests
 		Host.Run(1.5f);
 		Assert.Equal("scene_TheCity", Host.loadedLevelName);
 		Assert.Equal("Controls_Prefab", Names());
+		S.Element_MobileHUD();
+		S.Element_ConfirmEndLevel();
+		Assert.Equal("ConfirmLevelEnd_Prefab", Top());
 		Assert.Empty(Host.Errors);
 	}
 

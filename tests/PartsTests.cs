@@ -194,6 +194,9 @@ public class PartsTests
 		Assert.Equal(1f, car.airCorrectTimer);
 		Host.Run(0.05f);
 		Assert.True(car.body.angularVelocity.z < -0.001f);
+		car.transform.localEulerAngles = V(0, 0, -40);
+		Host.Run(0.05f);
+		Assert.True(car.body.angularVelocity.z > 0.001f);
 		Assert.Empty(Host.Errors);
 	}
 

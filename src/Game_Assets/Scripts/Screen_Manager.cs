@@ -90,6 +90,7 @@ public class Screen_Manager : MonoBehaviour
     public void Screen_LevelEnd()
     {
         GameManager.Instance.playerInGame = false;
+        StateManager.returnButtonClosed();
         Combo_Handler.Instance.submitComboScore();
 
         GameManager.Instance.loadScene(SCENE_NAME_LEVELEND);

@@ -250,7 +250,7 @@ public class Motorcycle_Controller : MonoBehaviour
 				float roll = getRollDegrees();
 				if(Mathf.Abs(roll) > xm_AirCorrectZThresh)
 				{
-					float rollOverrr = roll - xm_AirCorrectZThresh;
+					float rollOverrr = Mathf.Abs(roll) - xm_AirCorrectZThresh;
 					float rollAngularVelocityAmtttt = xm_AirCorrectZForce * (rollOverrr/xm_airCorrectCoeff);
 					float rollCorrectionnnn = Mathf.Sign(roll) * -1 * rollAngularVelocityAmtttt;
 					rigidbody.angularVelocity = Quaternion.identity *  (transform.forward * rollCorrectionnnn);
