@@ -124,8 +124,8 @@ public class FenceDamage : MonoBehaviour {
 		if (dist < deformNodeRadius){
 			Vector3 angles = AnglesToVector(T.localEulerAngles);
 			Vector3 addAngles = new Vector3(maxNodeRotation,maxNodeRotation,maxNodeRotation);
-			Vector3 aPlus = angles + addAngles;
-			Vector3 aMinus = angles - addAngles;
+			Vector3 aPlus = originalLocalRot + addAngles;
+			Vector3 aMinus = originalLocalRot - addAngles;
 			angles += d * UnityEngine.Random.onUnitSphere * maxNodeRotationStep;
 			
 			T.localEulerAngles = new Vector3(

@@ -67,6 +67,11 @@ public class LevelTests
 		Assert.True(handler.hintLabel.enabled);
 		Host.Run(0.2f);
 		Assert.False(handler.hintLabel.enabled);
+		RingHint_Handler.Instance.showHint();
+		Host.Frame();
+		Assert.True(handler.hintLabel.enabled);
+		Host.Run(5.1f);
+		Assert.False(handler.hintLabel.enabled);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -202,6 +207,26 @@ public class LevelTests
 		Assert.False(r[0].enabled);
 		Assert.True(r[1].enabled);
 		Assert.DoesNotContain(o[1], CObjectManager.gridObjects[cell]);
+
+		// four zombies of one cell in view: each frame ticks all shown zombies, and the cell one in four more
+		CZombie[] zombies = new CZombie[4];
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject disc = new GameObject("disc" + i);
+			disc.transform.position = new Vector3(2 + i, 0, 3);
+			disc.SetActive(false);
+			disc.AddComponent<Collider>();
+			CollectyCoin coin = disc.AddComponent<CollectyCoin>();
+			coin.myName = "grid" + i;
+			disc.SetActive(true);
+			Host.Frame();
+			zombies[i] = coin.subObject.GetComponent<CZombie>();
+		}
+		Host.Run(0.1f, 0.02f);
+		var spin = typeof(CObject).GetField("spinVal", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		foreach (CZombie z in zombies) z.m_spins = true;
+		Host.Run(0.08f, 0.02f);
+		Assert.All(zombies, z => Assert.Equal(0.1f, (float)spin.GetValue(z), 4));
 		Assert.Empty(Host.Errors);
 	}
 

@@ -157,6 +157,13 @@ public class PartsTests
 		Assert.Equal(before + 15, puffs());
 		Near(Vector3.up, GameObject.Find("car_source(Clone)").rigidbody.velocity);
 		Assert.Single(Object.FindObjectsOfType<FlyingCone>());
+
+		// cleanup takes the pooled copies away, and a pooled name let go of afterwards is destroyed
+		var held = PoolManager.make("puff_source");
+		PoolManager.cleanup(); Host.Frame();
+		Assert.Equal(0, PoolManager.poolHolder.transform.childCount);
+		PoolManager.unMake(held); Host.Frame();
+		Assert.True(held == null);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -342,7 +349,7 @@ public class PartsTests
 	}
 
 	[Fact]
-	public void PoolManager_reuse_and_overflow()
+	public void PoolManager_reuse_after_reload_and_no_cache()
 	{
 		// reuse and overflow: Job14; here after a second level load
 		Level();
@@ -351,6 +358,15 @@ public class PartsTests
 		Assert.Equal("puff_source", puff.name);
 		PoolManager.unMake(puff); Host.Frame();
 		Assert.Same(puff, PoolManager.make("puff_source"));
+
+		// without the cache no pools are made, and a released copy is destroyed
+		Start.Game();
+		PoolManager.useCache = false;
+		Screen_Manager.Instance.Screen_MainGame(true); Host.Run(2);
+		puff = PoolManager.make("puff_source");
+		PoolManager.unMake(puff); Host.Frame();
+		Assert.True(puff == null);
+		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]

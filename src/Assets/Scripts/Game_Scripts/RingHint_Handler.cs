@@ -21,6 +21,7 @@ public class RingHint_Handler : MonoBehaviour {
     public void showHint()
     {
         hintActive = true;
+        countdownTimer = 5;
         hintLabel.enabled = true;
     }
 

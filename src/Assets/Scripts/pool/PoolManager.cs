@@ -84,7 +84,7 @@ public class PoolManager : MonoBehaviour
                     {
                         if (pooledObjects[0][0] != null)
                         {
-                            killGameObject(pooledObjects[0][0]);
+                            DestroyImmediate(pooledObjects[0][0]);
                         }
                         pooledObjects[0].RemoveAt(0);
                     }
@@ -248,8 +248,8 @@ public class PoolManager : MonoBehaviour
         if (inObj != null)
         {
             string checkString = inObj.name.Replace("_POOL", string.Empty).Replace("(Clone)", string.Empty).Replace("_REPOOL", string.Empty);
-            int ind = pooledNames.IndexOf(checkString);
-            if (ind <= -1)
+            int ind = pooledNames == null ? -1 : pooledNames.IndexOf(checkString);
+            if (ind <= -1 || ind >= pooledObjects.Count)
             {
               
                 DestroyImmediate(inObj);

@@ -120,7 +120,7 @@ public class CObject : MonoBehaviour {
 		if (m_spins) {				// spin the collectables, still not sure if this should be in a gameplay/visual layer
 			spinVal += Time.deltaTime;
 			// it spins like a drunk reckless teen
-			_thisTransform.localPosition = _startPos + new Vector3 (0.0f, Mathf.Abs (Mathf.Sin (spinVal * 2.1f)) * 0.25f, 0.0f);
+			_thisTransform.position = _startPos + new Vector3 (0.0f, Mathf.Abs (Mathf.Sin (spinVal * 2.1f)) * 0.25f, 0.0f);
 			_thisTransform.localEulerAngles = _startRotation + new Vector3 (0.0f, Mathf.Sin (spinVal * 2.4486f) * 50.0f, 0.0f);
 		}
 	}

@@ -45,11 +45,10 @@ public class CObjectManager : MonoBehaviour {
 		for (int a = 0; a < zombieObjects[inGrid].Count; a++) {
 			if (zombieObjects[inGrid][a] == null)
 			{
-				zombieObjects[inGrid].RemoveAt(a);
+				zombieObjects[inGrid].RemoveAt(a--);
 				continue;
 			}
 			bool didTick = zombieObjects[inGrid][a].showMesh(inVal);
-			if (++tickyTick >= 4) tickyTick = 0;
 			if (a % 4 == tickyTick && (canTick && doTick) && didTick) {
 				zombieObjects [inGrid] [a].Tick ();
 			}
@@ -64,7 +63,7 @@ public class CObjectManager : MonoBehaviour {
 
 				if (gridObjects[inGrid][a] == null)
 				{
-					gridObjects[inGrid].RemoveAt(a);
+					gridObjects[inGrid].RemoveAt(a--);
 					continue;
 				}
 				// non-zombies don't need to tick, they're environment objects
@@ -109,6 +108,7 @@ public class CObjectManager : MonoBehaviour {
 		}
 
 		canTick = StateManager.carSelectAvailable;			// if we're in the middle of garage, no need to return
+		if (++tickyTick >= 4) tickyTick = 0;				// one zombie in four of each enabled grid ticks this frame
 
 		if (CamEffects.currentCamera)
 		{

@@ -38,7 +38,7 @@ public class CFlipper : CObject {
             vector_from_angle = new Vector3(Mathf.Cos(Mathf.Deg2Rad*launchAngle), Mathf.Sin(Mathf.Deg2Rad*launchAngle), 0f);
             if (targetObject != null) {
                 vector_from_angle = (targetObject.transform.position - Motorcycle_Controller.self.body.transform.position).normalized;
-            } else {
+            } else if (launchAngle == 0f) {
                 vector_from_angle = transform.forward;
             }
             Motorcycle_Controller.self.body.velocity = vector_from_angle * forcedExitSpeed;

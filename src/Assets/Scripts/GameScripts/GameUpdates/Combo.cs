@@ -98,6 +98,7 @@ public class Combo_Handler : MonoBehaviour
 	}
 	void insertStunt()
 	{
+		if(!comboRunning) runningStuntScore = 0;
 		timeSinceLastStunt = 0;
 		stuntRunning = true;
 		comboRunning = true;

@@ -71,7 +71,7 @@ public class DebugLogger : MonoBehaviour
     
     void OnEnable()
     {
-        RegisterLogCallback();
+        if(Instance == this) RegisterLogCallback();
     }
 	
 	void OnLevelWasLoaded()
@@ -81,7 +81,7 @@ public class DebugLogger : MonoBehaviour
     
     void OnDisable()
     {
-        UnlinkLogCallback();
+        if(Instance == this) UnlinkLogCallback();
     }
     
     void RegisterLogCallback()
@@ -339,6 +339,7 @@ public class DebugLogger : MonoBehaviour
     System.Collections.IEnumerator doScreenie()
     {
         yield return new WaitForEndOfFrame();
+        if(lastScreenieTexture) Destroy(lastScreenieTexture);
         lastScreenieTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);        
         lastScreenieTexture.ReadPixels( new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         lastScreenieTexture.Apply();
