@@ -32,6 +32,19 @@ public class LevelTests
 		return g;
 	}
 
+	// a zombie's coin, placed as level content; its Start spawns the zombie
+	static CollectyCoin Coin(string name, Vector3 at)
+	{
+		GameObject disc = new GameObject("disc");
+		disc.transform.position = at;
+		disc.SetActive(false);
+		disc.AddComponent<Collider>();
+		CollectyCoin coin = disc.AddComponent<CollectyCoin>();
+		coin.myName = name;
+		disc.SetActive(true);
+		return coin;
+	}
+
 	[Fact]
 	public void Job08_Stunt_combo()
 	{
@@ -123,13 +136,7 @@ public class LevelTests
 	{
 		GameObject car = Level();
 		car.transform.position = new Vector3(16, 1, 10);
-		GameObject disc = new GameObject("disc");
-		disc.transform.position = new Vector3(10, 0, 10);
-		disc.SetActive(false);
-		disc.AddComponent<Collider>();
-		CollectyCoin coin = disc.AddComponent<CollectyCoin>();
-		coin.myName = "z1";
-		disc.SetActive(true);
+		CollectyCoin coin = Coin("z1", new Vector3(10, 0, 10));
 		Host.Frame();
 		GameObject zombie = coin.subObject;
 		Assert.Equal("Zombie_Group_0_woo!", zombie.name);
@@ -212,13 +219,7 @@ public class LevelTests
 		CZombie[] zombies = new CZombie[4];
 		for (int i = 0; i < 4; i++)
 		{
-			GameObject disc = new GameObject("disc" + i);
-			disc.transform.position = new Vector3(2 + i, 0, 3);
-			disc.SetActive(false);
-			disc.AddComponent<Collider>();
-			CollectyCoin coin = disc.AddComponent<CollectyCoin>();
-			coin.myName = "grid" + i;
-			disc.SetActive(true);
+			CollectyCoin coin = Coin("grid" + i, new Vector3(2 + i, 0, 3));
 			Host.Frame();
 			zombies[i] = coin.subObject.GetComponent<CZombie>();
 		}
