@@ -120,7 +120,7 @@ public class GameManager : MonoBehaviour {
 	
 
 	
-	public AsyncOperation ass;
+	public AsyncOperation asyncLoad;
 
 	
 	public GameObject AI_Vehicles;
@@ -415,15 +415,15 @@ public class GameManager : MonoBehaviour {
 		if(levelName == "scene_Garage" || levelName == "scene_Debug"){
 			Application.LoadLevel("scene_Main");
 		}else if(levelName == "scene_TheCity" || levelName == "scene_TheCrazy"){
-			ass = Application.LoadLevelAsync(levelName);
-			while (!ass.isDone) {
-				yield return ass;
+			asyncLoad = Application.LoadLevelAsync(levelName);
+			while (!asyncLoad.isDone) {
+				yield return asyncLoad;
 			}
 		}else{
 			Application.LoadLevel(levelName);
 		}
 		
-		ass = null;
+		asyncLoad = null;
 		yield return null;
 		
 		removeAllPrefabs();

@@ -147,40 +147,40 @@ public class Puff : Poolable {
     public static void makePuff(Vector3 inPos,bool red = false)
     {
         
-        GameObject foo = PoolManager.make("puff_source" + (red?"_red":string.Empty));
-        foo.transform.position = inPos;
+        GameObject puff = PoolManager.make("puff_source" + (red?"_red":string.Empty));
+        puff.transform.position = inPos;
         
-        foo.GetComponent<Puff>().doPuff(inPos);
+        puff.GetComponent<Puff>().doPuff(inPos);
     }
 
 
     public static void makeCar(Vector3 inPos, Vector3 inDirection, Vector3 inRotation, Material[] inMaterials)
     {
 
-        GameObject foo = PoolManager.make("car_source");
-        Puff p = foo.GetComponent<Puff>();
+        GameObject car = PoolManager.make("car_source");
+        Puff p = car.GetComponent<Puff>();
         p.doPuff(inPos);
         p.subObjectRenderer.materials = inMaterials;
-        foo.transform.position = inPos;
-        foo.rigidbody.velocity = inDirection;
-        foo.rigidbody.angularVelocity = inRotation;
+        car.transform.position = inPos;
+        car.rigidbody.velocity = inDirection;
+        car.rigidbody.angularVelocity = inRotation;
     }
 
     public static void makeCone(Vector3 inPos, Vector3 inDirection, Vector3 inRotation)
     {
 
-        GameObject foo = PoolManager.make("cone_source");
-        FlyingCone f = foo.GetComponent<FlyingCone>();
+        GameObject cone = PoolManager.make("cone_source");
+        FlyingCone f = cone.GetComponent<FlyingCone>();
         f.doBlip(inPos, inDirection, inRotation);
     }
 
     public static void makePuffWide(Vector3 inPos, Vector3 inForwardVector)
     {
 
-        GameObject foo = PoolManager.make("puff_spin_wide");
-        foo.transform.position = inPos;
-        foo.GetComponent<Puff>().doPuff(inPos);
-        foo.transform.forward = inForwardVector;
+        GameObject puff = PoolManager.make("puff_spin_wide");
+        puff.transform.position = inPos;
+        puff.GetComponent<Puff>().doPuff(inPos);
+        puff.transform.forward = inForwardVector;
     }
     public static void makePuffBus(Vector3 inPos, Quaternion inRotation)
     {

@@ -250,10 +250,10 @@ public class Motorcycle_Controller : MonoBehaviour
 				float roll = getRollDegrees();
 				if(Mathf.Abs(roll) > xm_AirCorrectZThresh)
 				{
-					float rollOverrr = Mathf.Abs(roll) - xm_AirCorrectZThresh;
-					float rollAngularVelocityAmtttt = xm_AirCorrectZForce * (rollOverrr/xm_airCorrectCoeff);
-					float rollCorrectionnnn = Mathf.Sign(roll) * -1 * rollAngularVelocityAmtttt;
-					rigidbody.angularVelocity = Quaternion.identity *  (transform.forward * rollCorrectionnnn);
+					float rollOver = Mathf.Abs(roll) - xm_AirCorrectZThresh;
+					float rollAngularVelocityAmount = xm_AirCorrectZForce * (rollOver/xm_airCorrectCoeff);
+					float rollCorrection = Mathf.Sign(roll) * -1 * rollAngularVelocityAmount;
+					rigidbody.angularVelocity = Quaternion.identity *  (transform.forward * rollCorrection);
 				}
 				
 			}

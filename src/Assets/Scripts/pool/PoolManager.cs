@@ -101,7 +101,7 @@ public class PoolManager : MonoBehaviour
             clearPools();
             if (useCache)
             {
-                GameObject foop;
+                GameObject copy;
                 pooledNames = new List<string>();
 
                 pooledNames.Add("puff_source");
@@ -131,11 +131,11 @@ public class PoolManager : MonoBehaviour
                 {
                     for (int j = 0; j < poolMax; j++)
                     {
-                        pooledObjects[i].Add( foop = inst(pooledNames[i]));
-                        foop.transform.parent = poolHolder.transform;
-                        foop.name.Replace("_POOL", string.Empty).Replace("(Clone)", string.Empty).Replace("_REPOOL", string.Empty);
-                        foop.name += "_POOL";
-                        foop.SetActive(false);
+                        pooledObjects[i].Add( copy = inst(pooledNames[i]));
+                        copy.transform.parent = poolHolder.transform;
+                        copy.name.Replace("_POOL", string.Empty).Replace("(Clone)", string.Empty).Replace("_REPOOL", string.Empty);
+                        copy.name += "_POOL";
+                        copy.SetActive(false);
                     }
                 }
             }
@@ -144,7 +144,7 @@ public class PoolManager : MonoBehaviour
     public static GameObject make(string inString)
     {
       
-        GameObject foop = null;
+        GameObject made = null;
         
         if (!disableMe)
         {
@@ -158,72 +158,71 @@ public class PoolManager : MonoBehaviour
                     int ind = pooledNames.IndexOf(inString);
                     if (pooledObjects[ind].Count > 0 && pooledObjects[ind][0] != null)
                     {
-                        GameObject foo2;
+                        GameObject pooled;
                         if (pooledObjects[ind].Count > 1)
                         {
-                            foo2 = pooledObjects[ind][1];
-                            pooledObjects[ind].Remove(foo2);
+                            pooled = pooledObjects[ind][1];
+                            pooledObjects[ind].Remove(pooled);
                         }
                         else
                         {
-                            GameObject o = pooledObjects[ind][0].gameObject;
-                            foo2 = (GameObject)Instantiate(o);
+                            pooled = (GameObject)Instantiate(pooledObjects[ind][0]);
                         }
-                        if (foo2 != null)
+                        if (pooled != null)
                         {
 
-                            foo2.name = foo2.name.Replace("_POOL", string.Empty).Replace("(Clone)", string.Empty).Replace("_REPOOL", string.Empty) ;
+                            pooled.name = pooled.name.Replace("_POOL", string.Empty).Replace("(Clone)", string.Empty).Replace("_REPOOL", string.Empty) ;
                            
-                            foo2.SetActive(true);
-                            foo2.transform.parent = null;
+                            pooled.SetActive(true);
+                            pooled.transform.parent = null;
 
-                            if (foo2.GetComponent<Poolable>())
+                            if (pooled.GetComponent<Poolable>())
                             {
-                                foo2.GetComponent<Poolable>().resetPoolable();
+                                pooled.GetComponent<Poolable>().resetPoolable();
                             }
 
 
                         
 
-                            foop = foo2;
+                            made = pooled;
                         }
                         else
                         {
-                            foop = inst(inString);
+                            made = inst(inString);
                             Debug.Log("handled a null reference due to fast restart");
                         }
 
                     }
                     else
                     {
-                        foop = inst(inString);
+                        made = inst(inString);
                     }   
                 }
                 else
                 {
-                    foop = inst(inString);
+                    made = inst(inString);
                 }
             }
             else
             {
 
-                foop = inst(inString);
+                made = inst(inString);
 
 
             }
         }
         else
         {
-            foop = inst("null");
+            made = inst("null");
         }
         
-        if (foop != null)
+        if (made != null)
         {
-            foop.SetActive(true);
-            foop.SendMessage("PoolStart",true,SendMessageOptions.DontRequireReceiver);
+            made.SetActive(true);
+            made.SendMessage("PoolStart",true,SendMessageOptions.DontRequireReceiver);
         }
 
-        return foop;
+        return made;
     }
 
 
@@ -237,8 +236,7 @@ public class PoolManager : MonoBehaviour
         }
         else
         {
-            GameObject foo2 = new GameObject("PoolManager is Disabled");
-            return foo2;
+            return new GameObject("PoolManager is Disabled");
         }
 
 

@@ -30,8 +30,8 @@ public class CZombie : CObject {
 	private bool bangingShit;
 
 	private void StartZombieMesh() {
-		SkinnedMeshRenderer myRendererX = GetComponentInChildren<SkinnedMeshRenderer>();
-		if (myRendererX != null) {
+		SkinnedMeshRenderer myRenderer = GetComponentInChildren<SkinnedMeshRenderer>();
+		if (myRenderer != null) {
 			int materialIndex = Random.Range(0, materialList.Length - 2);
 			if (myGroup == 1)
 			{
@@ -43,7 +43,7 @@ public class CZombie : CObject {
 				materialIndex = 4;
 				transform.localScale = Vector3.one * 1.8f;
 			}
-			myRendererX.sharedMaterial = materialList[materialIndex];
+			myRenderer.sharedMaterial = materialList[materialIndex];
 		}
 	}
 
@@ -238,11 +238,11 @@ public class CZombie : CObject {
 		float diffX = CObject.lastPlayerX - _body.position.x;
 		float diffZ = CObject.lastPlayerZ - _body.position.z;
 
-		float distance = Mathf.Atan2 (diffX, diffZ);
-		distance *= Mathf.Rad2Deg;
-		distance = fixAngle (distance);
+		float angleToPlayer = Mathf.Atan2 (diffX, diffZ);
+		angleToPlayer *= Mathf.Rad2Deg;
+		angleToPlayer = fixAngle (angleToPlayer);
 
-		float diffAngle = distance - fixAngle (_thisTransform.localEulerAngles.y);
+		float diffAngle = angleToPlayer - fixAngle (_thisTransform.localEulerAngles.y);
 		diffAngle = fixAngle (diffAngle);
 
 		diffAngle /= 180.0f;

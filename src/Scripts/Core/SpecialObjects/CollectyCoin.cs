@@ -132,8 +132,8 @@ public class CollectyCoin : MonoBehaviour {
     public static Transform nosParent {
         get {
             if (_nosParent == null) {
-                GameObject kvakwak = new GameObject("!_NOSParent");
-                _nosParent = kvakwak.transform;
+                GameObject parentObject = new GameObject("!_NOSParent");
+                _nosParent = parentObject.transform;
                 _nosParent.localPosition = Vector3.zero;
                 _nosParent.localRotation = Quaternion.identity;
             }

@@ -86,7 +86,7 @@ public class DebugLogger : MonoBehaviour
     
     void RegisterLogCallback()
     {
-        Application.RegisterLogCallback(HandleHandleLogCallbackhandler);
+        Application.RegisterLogCallback(HandleLogCallback);
 
     }
     
@@ -95,7 +95,7 @@ public class DebugLogger : MonoBehaviour
         Application.RegisterLogCallback(null);
     }
 	
-    void HandleHandleLogCallbackhandler(string inCondition, string inStackTrace, LogType inType)
+    void HandleLogCallback(string inCondition, string inStackTrace, LogType inType)
     {
         
         
@@ -137,23 +137,23 @@ public class DebugLogger : MonoBehaviour
 			float mousex = Input.mousePosition.x;
 			float mousey = Input.mousePosition.y;
 			
-            bool para1, para2;
-			para1 = false;
-			para2 = false;
+            bool leftColumn, bottomRow;
+			leftColumn = false;
+			bottomRow = false;
 			//left
-            if(mousex > screenWide * 0.5f && mousex < screenWide * 0.75f) para1 = true;
+            if(mousex > screenWide * 0.5f && mousex < screenWide * 0.75f) leftColumn = true;
 			//right
-            if(mousex > screenWide * 0.75f && mousex < screenWide * 1.0f) para1 = false;
+            if(mousex > screenWide * 0.75f && mousex < screenWide * 1.0f) leftColumn = false;
             
 			//top
-            if(mousey > screenHigh * 0.75f && mousey < screenHigh * 1.0f) para2 = false;
+            if(mousey > screenHigh * 0.75f && mousey < screenHigh * 1.0f) bottomRow = false;
             //bottom
-            if(mousey > screenHigh * 0.5f && mousey < screenHigh * 0.75f) para2 = true;
+            if(mousey > screenHigh * 0.5f && mousey < screenHigh * 0.75f) bottomRow = true;
 			
-			if(para2 == false && para1 == true) buttonString += "1";
-			if(para2 == false && para1 == false) buttonString += "2";
-			if(para2 == true && para1 == true) buttonString += "3";
-			if(para2 == true && para1 == false) buttonString += "4";
+			if(bottomRow == false && leftColumn == true) buttonString += "1";
+			if(bottomRow == false && leftColumn == false) buttonString += "2";
+			if(bottomRow == true && leftColumn == true) buttonString += "3";
+			if(bottomRow == true && leftColumn == false) buttonString += "4";
 			
 			while(buttonString.Length > 16) buttonString = buttonString.Remove(0,1);
 			
