@@ -34,7 +34,7 @@ public class CrashLogger : MonoBehaviour {
 		go.transform.position = Vector3.zero;
 		go.transform.rotation = Quaternion.identity;
 		DontDestroyOnLoad(go);		//set current gameobject to persist into the next level we load
-		_instance = (CrashLogger)go.AddComponent<CrashLogger>();		//add an instance of this script
+		_instance = go.AddComponent<CrashLogger>();		//add an instance of this script
 	}
 	
 	

@@ -388,8 +388,7 @@ public class Motorcycle_Controller : MonoBehaviour
 	
 	public bool[] checkWheelsGrounded()
 	{
-		bool[] ret = new bool[]{wheelFLdown, wheelFRdown, wheelRLdown, wheelRRdown};
-		return ret;
+		return new bool[]{wheelFLdown, wheelFRdown, wheelRLdown, wheelRRdown};
 	}
 	
 	public static Rigidbody getBodyFromParent(Transform t)

@@ -67,7 +67,7 @@ public class CObjectManager : MonoBehaviour {
 					continue;
 				}
 				// non-zombies don't need to tick, they're environment objects
-				bool didTick = gridObjects[inGrid][a].showMesh(inVal);
+				gridObjects[inGrid][a].showMesh(inVal);
 			}
 		}
 	}

@@ -222,12 +222,6 @@ public class CZombie : CObject {
 			Instructor.flash("inactive zombie ticking!", false, false);
 		}
 
-		int laymask = (
-			(1 << LayerMask.NameToLayer ("bases")) |
-			(1 << LayerMask.NameToLayer ("ground_terrain")) |
-			(1 << LayerMask.NameToLayer ("Default"))
-			);
-
 		scanHeight = Vector3.up * 0.4f;
 
 		if (!_body.isKinematic) {
@@ -252,10 +246,6 @@ public class CZombie : CObject {
 
 		// get the ground height - scanning from above the model so we don't get
 		// the collision meshes from the centre out.
-		RaycastHit hit;
-		hit = new RaycastHit ();
-		Ray ray = new Ray (_body.position + scanHeight, Vector3.down);
-
 		WheelHit wHit;
 		wHit = new WheelHit ();
 

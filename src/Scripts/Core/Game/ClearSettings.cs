@@ -12,10 +12,7 @@ public class ClearSettings : MonoBehaviour {
 
     // Update is called once per frame
     void Update() {
-        bool doForce = false;
-        if (forceClear) doForce = true;
-        
-        if (doForce) {
+        if (forceClear) {
             DebugLogger.forceOpen();
             DebugLogger.forceHideCameras();
             PlayerPrefs.DeleteAll();

@@ -42,9 +42,8 @@ public class CarDisplay : MonoBehaviour {
 		
         currentCarID = GameManager.cachedVehicleID;
         if (autoLoadCarID != -1) {
-            int copyID = autoLoadCarID;
+			currentCarID = autoLoadCarID;
             autoLoadCarID = -1;
-			currentCarID = copyID;
         }
         setCar(currentCarID);
     }

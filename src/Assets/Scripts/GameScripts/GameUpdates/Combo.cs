@@ -214,7 +214,6 @@ public class Combo_Handler : MonoBehaviour
 		targScore = lastStuntScore;
 		
 		followScore += (targScore - followScore) * Time.deltaTime * 1.24f;
-		string bigNumber = string.Empty;
 		if(runningStuntScore>0 && lastStuntScore>0) //use running stunt score as lastStuntScore gets reset to 0 on stuntFinish
 		{
 			bonusNumber.text = runningStuntScore.ToString("F2") + " + " + lastStuntScore.ToString("F2");
