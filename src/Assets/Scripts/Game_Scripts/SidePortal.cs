@@ -13,7 +13,7 @@ public class SidePortal : MonoBehaviour {
 
 	Transform pt, mt;
 	void FixedUpdate() {
-		if(GameManager.self!=null && GameManager.self!=null && Motorcycle_Controller.playerCar!=null) {
+		if(GameManager.self!=null && Motorcycle_Controller.playerCar!=null) {
 			if(mt==null) {
 				mt = transform;
 			}
