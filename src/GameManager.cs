@@ -412,9 +412,9 @@ public class GameManager : MonoBehaviour {
 		yield return new WaitForEndOfFrame();
 		yield return new WaitForEndOfFrame();
 		
-		if(levelName == "scene_Garage" || levelName == "scene_Debug"){
-			Application.LoadLevel("scene_Main");
-		}else if(levelName == "scene_TheCity" || levelName == "scene_TheCrazy"){
+		if(levelName == Screen_Manager.SCENE_NAME_GARAGE || levelName == Screen_Manager.SCENE_NAME_DEBUG){
+			Application.LoadLevel(Screen_Manager.SCENE_NAME_MAIN);
+		}else if(levelName == Screen_Manager.SCENE_NAME_DRIFTCITY || levelName == Screen_Manager.SCENE_NAME_STUNTCITY){
 			asyncLoad = Application.LoadLevelAsync(levelName);
 			while (!asyncLoad.isDone) {
 				yield return asyncLoad;
@@ -450,7 +450,7 @@ public class GameManager : MonoBehaviour {
 				displayPrefab(Instance.Controls_Prefab);
 				break;
 					
-			case "scene_TheCity":
+			case Screen_Manager.SCENE_NAME_DRIFTCITY:
 				GoogleAnalytics.Instance.LogScreen("Drift Game");
 				if(availableVehicles.Count>1 && useVehicleSelect){
 					displayPrefab(VehicleSel_Prefab);
@@ -463,7 +463,7 @@ public class GameManager : MonoBehaviour {
 				
 				break;
 					
-			case "scene_TheCrazy":
+			case Screen_Manager.SCENE_NAME_STUNTCITY:
 				GoogleAnalytics.Instance.LogScreen("Stunt Game");
 				if(availableVehicles.Count>1 && useVehicleSelect){
 					displayPrefab(VehicleSel_Prefab);
@@ -476,7 +476,7 @@ public class GameManager : MonoBehaviour {
 				
 				break;
 					
-			case "scene_Main":
+			case Screen_Manager.SCENE_NAME_MAIN:
 				GoogleAnalytics.Instance.LogScreen("Menu");
 				displayPrefab(MainMenu_Prefab);
 				AdHandler.showAdvert(true,true); 
@@ -484,7 +484,7 @@ public class GameManager : MonoBehaviour {
 				
 				break;
 				
-			case "scene_Garage":
+			case Screen_Manager.SCENE_NAME_GARAGE:
 				GoogleAnalytics.Instance.LogScreen("Garage");
 				displayPrefab(CarSelect_Prefab);
 				
@@ -492,7 +492,7 @@ public class GameManager : MonoBehaviour {
 				
 				break;
 				
-			case "scene_Debug":
+			case Screen_Manager.SCENE_NAME_DEBUG:
 				displayPrefab(Debug_Prefab);
 				AdHandler.showAdvert(true,true); 
 				
@@ -500,7 +500,7 @@ public class GameManager : MonoBehaviour {
 				
 				break;
 				
-			case "scene_LevelEnd":
+			case Screen_Manager.SCENE_NAME_LEVELEND:
 				if(showLevelEndInterstitial){AdHandler.showInterstitial(true);
 					
 					interstitialPending = true;
@@ -546,7 +546,7 @@ public class GameManager : MonoBehaviour {
 			case "Initial":
 				removeAllPrefabs();
 				
-				StartCoroutine(loadingCompleteDialogs("scene_Main")); 
+				StartCoroutine(loadingCompleteDialogs(Screen_Manager.SCENE_NAME_MAIN)); 
 				break;
 		}
 		yield return true;
